@@ -1,0 +1,505 @@
+using System;
+using System.IO;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Linq.Expressions;
+using System.Reflection;
+using System.Windows.Forms;
+using System.Threading;
+
+using Zalrevel.Wlan;
+using Zalrevel.Startup;
+using System.Windows;
+using System.Drawing;
+
+namespace WifiNetworkSelector
+{
+    /// <summary>
+    /// User interface for showing and selecting a wlan.
+    /// </summary>
+    public static class NetworkRunner
+    {
+		private static void Log(string txt)
+        {
+			Console.WriteLine(txt);
+			Zalrevel.Startup.Log.Info(txt);
+		}
+
+
+		public static void Run(string[] args)
+		{
+			bool foundWifi = false;
+			try
+			{
+				foreach (System.Net.NetworkInformation.NetworkInterface networkInterface in System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces())
+				{
+					// Only adapters that are Up or Down count. Without one, no argument is
+					// processed.
+					if (networkInterface.NetworkInterfaceType == System.Net.NetworkInformation.NetworkInterfaceType.Wireless80211)
+					{
+						if (networkInterface.OperationalStatus == System.Net.NetworkInformation.OperationalStatus.Up || networkInterface.OperationalStatus == System.Net.NetworkInformation.OperationalStatus.Down)
+                        {
+							foundWifi = true;
+							break;
+                        }
+					}
+				}
+			}
+            catch (Exception ex)
+            {
+				Log(ex.ToString());
+            }
+
+			if (!foundWifi)
+            {
+				Console.WriteLine("Cannot manage wlan since wifi is not found");
+				return;
+            }
+
+			{
+				// Arguments are handled in order, and a failure in one is logged before the next
+				// is tried.
+				foreach (var arg in args)
+				{
+					try
+					{
+						if (arg.StartsWith("/setnetwork="))
+						{
+							Log($"Setting network");
+							var setting = Settings.Load();
+							setting.SelectedNetwork = arg.Substring("/setnetwork=".Length);
+							setting.Save();
+							Log($"Done");
+						}
+						else if (arg == "/?")
+						{
+							ShowHelp();
+						}
+						else if (arg == "/startrunner")
+						{
+							Log($"Starting runner");
+							var setting = Settings.Load();
+							if (setting.SelectedNetwork != null && setting.ConnectSelectedNetworkAtLogon)
+							{
+								ConnectNetwork(setting.SelectedNetwork);
+							}
+							
+							// The loop ends only when SelectedNetwork is cleared in the saved
+							// settings, by CheckForUpdatedWifi or another process.
+							while (setting.SelectedNetwork != null)
+                            {
+								CheckForUpdatedWifi();
+								// Each pass lasts about 1 s: 20 × 50 ms while pumping messages, so
+								// the tray icon and its menu keep responding.
+								for (int i = 0; i < 20; i++)
+								{
+									System.Windows.Forms.Application.DoEvents();
+									Thread.Sleep(50);
+								}
+                                setting = Settings.Load();
+							}
+						}
+						else if (arg == "/connectnetwork")
+						{
+							var setting = Settings.Load();
+							if (setting.SelectedNetwork == null)
+							{
+								Log($"No network chosen");
+							}
+							else
+							{
+								ConnectNetwork(setting.SelectedNetwork);
+							}
+
+						}
+
+						else if (arg == "/getconnectedstatus")
+						{
+							try
+							{
+								var cur = WlanFactory.CreateWlanNetworkList();
+								WlanNetworkStatusFlags s;
+								var found = false;
+								foreach (var result in cur.GetAvailableNetworks(out s))
+								{
+									try
+									{
+										if (result.IsConnected)
+										{
+											found = true;
+											Console.WriteLine("Name\t" + result.Name);
+											Console.WriteLine("Type\t" + result.NetworkType);
+											Console.WriteLine("Freq[MHz]\t" + result.GetCurrentFrequencyMHz());
+											Console.WriteLine("Interface\t" + result.NetworkInterface.Name);
+											Console.WriteLine("Speed\t" + result.NetworkInterface.Speed);
+											Console.WriteLine("Multicast\t" + result.NetworkInterface.SupportsMulticast);
+										}
+									}
+									catch (Exception ex)
+									{
+										Console.WriteLine(ex);
+									}
+								}
+
+								if (!found)
+								{
+									Console.WriteLine($"No connected wifi found");
+								}
+							}
+							catch (Exception ex)
+							{
+								Console.WriteLine(ex);
+							}
+
+							// This skips any remaining arguments and the balloon wait below.
+							return;
+						}
+					}
+					catch (Exception ex)
+					{
+						Log(ex.ToString());
+					}
+				}
+			}
+
+			// Keeps the process alive until 5000 ms after the latest notification. Notify moves
+			// baloonStart forward, which extends the wait.
+			if (baloonStart != DateTime.MinValue && baloon != null)
+            {
+				while ((DateTime.Now - baloonStart).TotalMilliseconds < baloonTimeout)
+				{
+					System.Windows.Forms.Application.DoEvents();
+					// 5000 / 10 gives 500 ms steps.
+					Thread.Sleep(Convert.ToInt32(baloonTimeout / 10));
+				}
+
+				baloon.Dispose();
+			}
+
+
+		}
+
+		private static void KillOthers()
+		{
+			Log($"Looking for running named " + Process.GetCurrentProcess().ProcessName);
+			// Every other process with this name is killed. The current one is recognised by its
+			// id.
+			foreach (var process in Process.GetProcessesByName(Process.GetCurrentProcess().ProcessName))
+            {
+				if (process.Id != Process.GetCurrentProcess().Id)
+                {
+					Log(process.ProcessName);
+
+					try
+					{
+						Log($"Found it, so kill it");
+						process.Kill();
+					}
+					catch (Exception ex)
+					{
+						Log(ex.ToString());
+					}
+				}
+            }
+		}
+
+		public static void CheckForUpdatedWifi(bool allowNotification = true)
+			{
+				try
+				{
+					var setting = Settings.Load();
+					if (setting.SelectedNetwork == null)
+					{
+						return;
+					}
+
+					// While any WifiNetworkSelector process runs, the selection is left untouched.
+					int numOfProcessName = Process.GetProcessesByName("WifiNetworkSelector").Length;
+					if (numOfProcessName > 0)
+					{
+						return;
+					}
+
+					var chosen = setting.SelectedNetwork;
+					var cur = WlanFactory.CreateWlanNetworkList();
+					WlanNetworkStatusFlags s;
+					foreach (var result in cur.GetAvailableNetworks(out s))
+					{
+						try
+						{
+							// The comparison is exact and case-sensitive, unlike ConnectNetwork.
+							// Clearing the selection ends the /startrunner loop.
+							if (result.IsConnected && !result.Name.Equals(chosen))
+							{
+								setting.SelectedNetwork = null;
+								setting.Save();
+							}
+						}
+						catch (Exception ex)
+						{
+							Log(ex.ToString());
+						}
+					}
+				}
+				catch (Exception ex)
+				{
+					Log(ex.ToString());
+				}
+			}
+
+		private static string baloonMessage = "";
+        private static DateTime baloonStart = DateTime.MinValue;
+        private static int baloonTimeout = 5000;
+
+		/// <summary>
+		/// This method finds the selected wlan network and connects to it.
+		/// </summary>
+		private static void ConnectNetwork(string networkSSID)
+		{
+			Log($"Looking for {networkSSID}");
+			IWlanNetworkList netWorkList = WlanFactory.CreateWlanNetworkList();
+			foreach (IWlanNetwork network in netWorkList.GetAvailableNetworks(out _))
+			{
+				// The name match ignores case, and only the first matching network is used.
+				if (network.Name.ToLower().Equals(networkSSID.ToLower()))
+				{
+					if (network.IsConnected)
+                    {
+						Log($"Already connected");
+						return;
+                    }
+
+					Log($"Connecting to {networkSSID}");
+
+					var item = new WlanSelectItem(netWorkList, network, null);
+					var connect = new WlanConnectViewModel(item, "", "", true);
+
+					AutoResetEvent doneEvent = new AutoResetEvent(false);
+
+					connect.NextEvent += (step) => 
+                    {
+						if (doneEvent.WaitOne(0, false))
+						{
+							// Need lock because connected is asynch
+							lock (doneEvent)
+                            {
+								if (Settings.Load().SelectedNetwork != null)
+                                {
+									Log($"Connection OK");
+									Notify(string.Format(WifiNetworkSelector.Properties.Resources.Notify_ChangedWifiOKFormat, network.Name));
+								}
+								else
+                                {
+									Log($"Connection failed");
+									Notify(string.Format(WifiNetworkSelector.Properties.Resources.Notify_ChangedWifiFailFormat, network.Name), true);
+								}
+								doneEvent.Set();
+							}
+						}
+					};
+					connect.Start();
+					// Waits at most 5000 ms, then returns whether or not the connection has
+					// finished.
+					doneEvent.WaitOne(5000, false);
+
+					return;
+				}
+			}
+
+			// Reached only when no visible network has that name.
+			Notify(String.Format(WifiNetworkSelector.Properties.Resources.Notify_WifiNotFound, networkSSID), true);
+			Log($"Network not found");
+		}
+
+        public static void ShowHelp()
+        {
+			Log(@"WifiNetworkSelector manages wifi selection");
+			Log(@"Must be called with start /wait WifiNetworkSelector or the user must press enter to continue");
+			Log(@"Usage:");
+			Log(@"WifiNetworkSelector [command]");
+			Log("/startrunner\tContinously monitors wifi network");
+			Log("/setnetwork=NAME\tSets selected wifi network name");
+			Log("/connectnetwork\tConnect to selected wifi network");
+			Log("/getconnectedstatus\tShows status of the currently connected wifi");
+			Log(@"");
+		}
+
+		private static NotifyIcon baloon;
+
+		/// <summary>
+		/// One tray icon is created per process. Each call appends to the tip text, adds a
+		/// timestamped menu entry and restarts the wait in Run. Once an error switches the icon,
+		/// the icon is never set back to OK.
+		/// </summary>
+		private static void Notify(string msg, bool error = false)
+		{
+			if (baloon == null)
+			{
+				baloon = new NotifyIcon();
+				baloon.Visible = true;
+				baloon.BalloonTipTitle = WifiNetworkSelector.Properties.Resources.Notify_GenericTitle;
+				baloonMessage += Environment.NewLine + msg + Environment.NewLine;
+				baloon.BalloonTipText = baloonMessage + Environment.NewLine + WifiNetworkSelector.Properties.Resources.Notify_ClickToOpen;
+				baloon.Icon = System.Drawing.Icon.FromHandle(WifiNetworkSelector.Properties.Resources.Image_WifiSelect_OK.GetHicon());
+				baloon.BalloonTipClicked += baloon_Click;
+				baloon.ShowBalloonTip(baloonTimeout);
+
+				baloon.ContextMenu = new ContextMenu();
+				baloon.ContextMenu.MenuItems.Add("Network Runner");
+				baloon.ContextMenu.MenuItems.Add("-");
+				var openNetworkSelection = new MenuItem("Open Network Selector");
+				openNetworkSelection.Click += baloon_Click;
+				var exit = new MenuItem("Exit");
+				exit.Click += (object o, EventArgs e) =>
+				{
+					// Disposing first removes the icon from the tray before the process exits.
+					baloon.Dispose();
+					KillOthers();
+					Environment.Exit(0);
+				};
+				baloon.ContextMenu.MenuItems.Add(openNetworkSelection);
+				baloon.ContextMenu.MenuItems.Add(exit);
+				baloon.ContextMenu.MenuItems.Add("-");
+
+				baloon.DoubleClick += (object o, EventArgs e) =>
+				{
+					baloon.ShowBalloonTip(5000);
+				};
+			}
+			else
+			{
+				baloonMessage += Environment.NewLine + msg + Environment.NewLine;
+				baloon.BalloonTipText = baloonMessage + Environment.NewLine + WifiNetworkSelector.Properties.Resources.Notify_ClickToOpen;
+				baloon.ShowBalloonTip(baloonTimeout);
+
+			}
+			baloon.ContextMenu.MenuItems.Add(DateTime.Now.ToString() + " : " + msg);
+			// Restart timer
+			baloonStart = DateTime.Now;
+			if (error)
+			{
+				baloon.Icon = System.Drawing.Icon.FromHandle(WifiNetworkSelector.Properties.Resources.Image_WifiSelect_Error.GetHicon());
+			}
+		}
+
+        private static void baloon_Click(object sender, EventArgs e)
+        {
+			// The selector opens only when the installation is present and the exe exists;
+			// otherwise the click does nothing.
+			var mgr = UnifiedTools.InstallationManager.Instance.GetInstallation(UnifiedTools.InstallationManager.InstallationEnum.PrivateNetwork);
+			if (mgr.Installed)
+            {
+				var selector = Path.Combine(mgr.InstallPath, "WifiNetworkSelector", "WifiNetworkSelector.exe");
+				if (File.Exists(selector))
+                {
+					System.Diagnostics.Process.Start(selector);
+                }
+            }
+		}
+
+		public static void KillRunners()
+		{
+			try
+			{
+				// The try covers the whole loop, so the first failed Kill silently stops the
+				// remaining kills.
+				foreach (var process in Process.GetProcessesByName("ZalrevelNetworkRunner"))
+				{
+					process.Kill();
+				}
+			}
+			catch
+			{
+			}
+		}
+
+		/// <summary>
+		/// Tries to launch the runner that checks if the wifi is connected or auto connects to the network.
+		/// </summary>
+		public static void Launch(bool forceNewProcess = false)
+		{
+			int numOfProcessName = Process.GetProcessesByName("ZalrevelNetworkRunner").Length;
+
+			// Without forceNewProcess, any running ZalrevelNetworkRunner prevents a second one
+			// from starting.
+			if (!forceNewProcess && numOfProcessName > 0)
+			{
+				return;
+			}
+
+			var path = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "ZalrevelNetworkRunner.exe");
+			if (!File.Exists(path))
+			{
+				System.Windows.MessageBox.Show("Couldn't find " + path);
+				return;
+			}
+
+			var process = new Process();
+			process.StartInfo.CreateNoWindow = true; // Hidden window
+			process.StartInfo.FileName = path;
+			process.StartInfo.Arguments = "";
+			try
+			{
+				process.StartInfo.Arguments += "/startrunner ";
+				// Start failures are swallowed, so the caller cannot tell whether a runner
+				// started.
+				process.Start();
+			}
+			catch (Exception)
+			{
+            }
+		}
+	}
+
+	public class PropertyChangedBase : INotifyPropertyChanged
+	{
+		#region INotifyPropertyChanged members
+
+		/// <summary>
+		/// Raised when a property on this object has a new value.
+		/// </summary>
+		public event PropertyChangedEventHandler PropertyChanged;
+
+		/// <summary>
+		/// Raises this object's PropertyChanged event.
+		/// </summary>
+		/// <param name="propertyName">The property that has a new value.</param>
+		protected virtual void NotifyPropertyChanged(string propertyName)
+		{
+			PropertyChangedEventHandler handler = this.PropertyChanged;
+			if (handler != null)
+			{
+				var e = new PropertyChangedEventArgs(propertyName);
+				handler(this, e);
+			}
+		}
+
+		/// <summary>
+		/// Raises this object's PropertyChanged event.
+		/// </summary>
+		/// <param name="property">An expression identifying the property that has a new value.</param>
+		protected virtual void NotifyPropertyChanged<T>(Expression<Func<T>> property)
+		{
+			var propertyName = GetPropertyName(property);
+			NotifyPropertyChanged(propertyName);
+		}
+
+		public static string GetPropertyName<T>(Expression<Func<T>> property)
+		{
+			// A body that is not member access throws InvalidCastException here, and a field
+			// throws the ArgumentException below.
+			var memberExpression = (MemberExpression)property.Body;
+
+			var propertyInfo = memberExpression.Member as System.Reflection.PropertyInfo;
+
+			if (propertyInfo == null)
+			{
+				throw new ArgumentException("The lambda expression 'property' should point to a valid Property");
+			}
+
+			return propertyInfo.Name;
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,17 @@
+using Lleap.Ui.Base.Bases.UserControls;
+using Lleap.Ui.Base.Interfaces.IoT;
+using System.Windows;
+
+namespace Zalrevel.Startup
+{
+    public partial class WlanSelectView : LleapBaseSpecialIotUserControl
+    {
+        /// <summary>
+        /// Creates the network list page; its content and bindings come from the XAML.
+        /// </summary>
+        public WlanSelectView()
+        {
+            this.InitializeComponent();
+        }
+    }
+}
