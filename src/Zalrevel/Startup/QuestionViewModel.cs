@@ -37,6 +37,8 @@ namespace Zalrevel.Startup
             this.data = data;
 
             this.title = title;
+            // The window shows the base Title, which this class's Title hides.
+            base.Title = title;
             this.message = message;
             this.details = details;
             this.button = button;

@@ -32,6 +32,14 @@ namespace Zalrevel.Startup
         /// </summary>
         public abstract void Start(CancellationToken cancellationToken);
 
+        /// <summary>
+        /// Starts the step with no way to cancel it.
+        /// </summary>
+        public void Start()
+        {
+            Start(CancellationToken.None);
+        }
+
         public bool HasHeader
         {
             get

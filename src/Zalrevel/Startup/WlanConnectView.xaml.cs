@@ -1,6 +1,4 @@
-using Lleap.Ui.Base.Bases.Innerface.Enums;
 using Lleap.Ui.Base.Bases.UserControls;
-using Lleap.Ui.Base.Interfaces.IoT;
 using System.Windows;
 
 namespace Zalrevel.Startup
