@@ -140,7 +140,8 @@ namespace Zalrevel.Wlan
 
         public IWlanNetwork[] GetAvailableNetworks(out WlanNetworkStatusFlags flags)
         {
-            var networks = WlanFile.Load().Elements("network").Select(e => new WlanNetwork(this, (string)e.Attribute("name"))).ToArray();
+            var elements = WlanFile.Load().Elements("network").ToArray();
+            var networks = elements.Select(e => new WlanNetwork(this, (string)e.Attribute("name"))).ToArray();
             flags = WlanNetworkStatusFlags.None;
             if (WlanFile.FirstWirelessInterface() != null)
             {
@@ -150,7 +151,7 @@ namespace Zalrevel.Wlan
             {
                 flags |= WlanNetworkStatusFlags.HasAnyNetwork;
             }
-            if (networks.Any(n => n.NetworkType != WlanNetworkType.Other))
+            if (elements.Any(e => WlanNetwork.TypeOf(e) != WlanNetworkType.Other))
             {
                 flags |= WlanNetworkStatusFlags.HasZalrevelNetwork;
             }
@@ -215,7 +216,13 @@ namespace Zalrevel.Wlan
         }
 
         public bool IsConnected => Get("connected") == "true";
-        public WlanNetworkType NetworkType => (WlanNetworkType)Enum.Parse(typeof(WlanNetworkType), Get("type") ?? "Other", true);
+        public WlanNetworkType NetworkType => TypeOf(Find(WlanFile.Load()));
+
+        public static WlanNetworkType TypeOf(XElement network)
+        {
+            return (WlanNetworkType)Enum.Parse(typeof(WlanNetworkType), (string)network.Attribute("type") ?? "Other", true);
+        }
+
         public bool IsAdHoc => Get("adHoc") == "true";
         public string DefaultPassword => Get("defaultPassword");
         public bool NeedsPassword => Get("password") != null;
