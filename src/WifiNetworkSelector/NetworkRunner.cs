@@ -278,7 +278,7 @@ namespace WifiNetworkSelector
 
 					connect.NextEvent += (step) => 
                     {
-						if (doneEvent.WaitOne(0, false))
+						if (!doneEvent.WaitOne(0, false))
 						{
 							// Need lock because connected is asynch
 							lock (doneEvent)
@@ -405,7 +405,8 @@ namespace WifiNetworkSelector
 				// remaining kills.
 				foreach (var process in Process.GetProcessesByName("ZalrevelNetworkRunner"))
 				{
-					process.Kill();
+					if (process.Id != Process.GetCurrentProcess().Id)
+						process.Kill();
 				}
 			}
 			catch
