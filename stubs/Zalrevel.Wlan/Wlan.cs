@@ -270,14 +270,7 @@ namespace Zalrevel.Wlan
                     network.SetAttributeValue("profile", true);
                 }
             });
-            if (connected)
-            {
-                list.Raise(WlanNotificationEnum.Acm_ConnectionStart, WlanNotificationEnum.Msm_Associating, WlanNotificationEnum.Msm_Connected, WlanNotificationEnum.Acm_ConnectionComplete);
-            }
-            else
-            {
-                list.Raise(WlanNotificationEnum.Acm_ConnectionStart, WlanNotificationEnum.Msm_Associating, WlanNotificationEnum.Acm_ConnectionAttemptFail, WlanNotificationEnum.Acm_ConnectionComplete);
-            }
+            list.Raise(WlanNotificationEnum.Acm_ConnectionStart, WlanNotificationEnum.Msm_Associating, connected ? WlanNotificationEnum.Msm_Connected : WlanNotificationEnum.Acm_ConnectionAttemptFail, WlanNotificationEnum.Acm_ConnectionComplete);
             return connected;
         }
 
