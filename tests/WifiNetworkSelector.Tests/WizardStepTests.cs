@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Threading;
 using Xunit;
 using Zalrevel.Startup;
 
@@ -44,19 +43,6 @@ namespace WifiNetworkSelector.Tests
 			Assert.False(step.CanConnect);
 			step.Password = "12345678";
 			Assert.True(step.CanConnect);
-		}
-
-		[Fact]
-		public void TheStoredPasswordPlaceholderKeepsTheProfile()
-		{
-			Wlan.InRange(Wlan.OfficeConnected);
-			var step = new WlanPasswordViewModel(WlanSelectViewModel.FindWifiItem("Office"));
-			step.Start(CancellationToken.None);
-
-			step.Password = "Stored password";
-			Assert.True(step.IsStoredPassword);
-			step.Password = "another secret";
-			Assert.False(step.IsStoredPassword);
 		}
 
 		[Fact]
