@@ -67,10 +67,10 @@ namespace ElteNo
 				return null;
 			}
 
-			// Searches for "id:" anywhere in the string. The character right after it is the
+			// Searches for "id:" at the start of an entry. The character right after it is the
 			// stored answer.
 			string searchFor = uniqueId + FieldSep;
-			int index = allChoices.IndexOf(searchFor);
+			int index = (RowSep + allChoices).IndexOf(RowSep + searchFor);
 			if (index == -1)
 			{
 				return null;
@@ -288,10 +288,10 @@ namespace ElteNo
 
 		private void Close(bool result)
 		{
-			// When the box is ticked, closing here records "0" for this id.
+			// When the box is ticked, closing here records the answer given for this id.
 			if (IsSaveChoice)
 			{
-				DisableableMessage.SaveChoice(uniqueId, false);
+				DisableableMessage.SaveChoice(uniqueId, result);
 			}
 			if (RequestClose != null)
 				RequestClose((bool)result);
