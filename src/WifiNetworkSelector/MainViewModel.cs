@@ -164,11 +164,11 @@ namespace WifiNetworkSelector
 
 		private void CurrentStep_RetryEvent(WizardStep sender)
 		{
-			// Retry calls Start directly on the calling thread rather than through the background
-			// queue, and keeps the existing subscriptions.
+			// Retry starts the step again through the background queue, as any other start, so a
+			// failure shows the error step. The subscriptions stay as they are.
 			var step = CurrentStep;
 			step.Stop(StopMethod.Back);
-			step.Start();
+			StartCurrentStep(false);
 		}
 
 		private void CurrentStep_IsReadyForNextChanged(WizardStep sender)

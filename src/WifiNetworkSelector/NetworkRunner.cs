@@ -401,12 +401,12 @@ namespace WifiNetworkSelector
 		{
 			try
 			{
-				// The try covers the whole loop, so the first failed Kill silently stops the
-				// remaining kills.
+				// A runner that cannot be killed, for example one that has just exited, is passed
+				// over, and the remaining runners are still killed.
 				foreach (var process in Process.GetProcessesByName("ZalrevelNetworkRunner"))
 				{
 					if (process.Id != Process.GetCurrentProcess().Id)
-						process.Kill();
+						try { process.Kill(); } catch { }
 				}
 			}
 			catch
