@@ -75,9 +75,13 @@ namespace WifiNetworkSelector.Tests
 			var stored = new WlanPasswordViewModel(WlanSelectViewModel.FindWifiItem("Office"));
 			stored.Start();
 			stored.Password = "Stored password";
+			var tooShort = new WlanPasswordViewModel(WlanSelectViewModel.FindWifiItem("Office"));
+			tooShort.Start();
+			tooShort.Password = "abc";
 
 			Assert.Equal("newsecret1", PasswordGiven(Assert.IsType<WlanConnectViewModel>(Next(typed))));
 			Assert.Null(PasswordGiven(Assert.IsType<WlanConnectViewModel>(Next(stored))));
+			Assert.Null(PasswordGiven(Assert.IsType<WlanConnectViewModel>(Next(tooShort))));
 		}
 
 		[Fact]

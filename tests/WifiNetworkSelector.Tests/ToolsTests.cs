@@ -26,6 +26,10 @@ namespace WifiNetworkSelector.Tests
 
 			Assert.Equal("two\r\nlines", back.SelectedNetwork);
 			Assert.False(back.ConnectSelectedNetworkAtLogon);
+			// Writing again reuses the serializer instead of building another assembly.
+			var loaded = AppDomain.CurrentDomain.GetAssemblies().Length;
+			Tools.ToXml(back);
+			Assert.Equal(loaded, AppDomain.CurrentDomain.GetAssemblies().Length);
 		}
 
 		[Fact]

@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
 using Xunit;
 using Zalrevel.Startup;
+using Zalrevel.Wlan;
 
 namespace WifiNetworkSelector.Tests
 {
@@ -43,6 +46,36 @@ namespace WifiNetworkSelector.Tests
 			Assert.False(step.CanConnect);
 			step.Password = "12345678";
 			Assert.True(step.CanConnect);
+		}
+
+		private static void SetField(WlanSelectViewModel select, string name, object value)
+		{
+			typeof(WlanSelectViewModel).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(select, value);
+		}
+
+		/// <summary>
+		/// Start and the list's refresh name WPF types and cannot run here, so the state they leave
+		/// is set directly.
+		/// </summary>
+		[Fact]
+		public void TheListReportsNoVendorNetworkOrAStoppedServiceInsteadOfSearching()
+		{
+			Wlan.InRange(Wlan.Cafe);
+			var list = WlanFactory.CreateWlanNetworkList();
+			WlanNetworkStatusFlags flags;
+			list.GetAvailableNetworks(out flags);
+			var vendorOnly = new WlanSelectViewModel { IsFirstUpdateDone = true };
+			SetField(vendorOnly, "networkList", list);
+			SetField(vendorOnly, "networkStatusFlags", flags);
+			SetField(vendorOnly, "isShowAllNetworks", false);
+
+			Assert.Equal("No Zalrevel networks found.", vendorOnly.NetworkStatusText);
+
+			File.WriteAllText(Wlan.FilePath, "<wlan availability=\"ServiceNotStarted\" />");
+			var stopped = new WlanSelectViewModel();
+			SetField(stopped, "networkList", list);
+
+			Assert.Equal("The wireless service is not started.", stopped.NetworkStatusText);
 		}
 
 		[Fact]

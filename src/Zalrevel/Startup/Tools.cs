@@ -241,7 +241,9 @@ namespace Zalrevel.Startup
             XmlAttributes ignore = new XmlAttributes();
             ignore.XmlIgnore = true;
 
-            XmlSerializer serializer = new XmlSerializer(typeof(T), overrides);
+            // Built without the overrides: only this constructor's serializer is cached, so
+            // repeated calls build no new assembly.
+            XmlSerializer serializer = new XmlSerializer(typeof(T));
             StringWriter stringWriter = new StringWriter();
 
             using (XmlWriter xmlWriter = XmlWriter.Create(stringWriter, xmlSettings))

@@ -306,8 +306,8 @@ namespace Zalrevel.Startup
         /// </summary>
         private void NetworkList_Notification(WlanNotificationEnum code, object data)
         {
-            // The notice is shown again on every notification after 30 s, but AddDetail only
-            // rewrites the same text.
+            // The notice is shown again on every notification after 30 s while the attempt runs.
+            // A result resets the stopwatch, so the notice never replaces it.
             if (this.elapsed.ElapsedMilliseconds > 30000)
             {
                 AddDetail(WifiNetworkSelector.ElteNo.Startup.Resources.Wlan_ConnectionIsTakingLongerThanUsual);
@@ -328,7 +328,7 @@ namespace Zalrevel.Startup
                             IsProgressVisible = false;
                             string detail = WifiNetworkSelector.Properties.Resources.Wlan_ConnectedToFormat;
                             AddDetail(string.Format(detail, network.Name));
-                            this.elapsed.Stop();
+                            this.elapsed.Reset();
                             NetworkRunner.Launch(false);
                             Next();
                             return;
@@ -339,7 +339,7 @@ namespace Zalrevel.Startup
                 // timeout passes, each notification just returns.
                 if (this.elapsed.ElapsedMilliseconds > 30000)
                 {
-                    this.elapsed.Stop();
+                    this.elapsed.Reset();
                     IsProgressVisible = false;
                     ConnectionState = WlanConnectionState.Failed;
 
@@ -417,7 +417,9 @@ namespace Zalrevel.Startup
                         }
                         break;
                     case WlanNotificationEnum.Acm_ConnectionComplete:
-                        if (code == WlanNotificationEnum.Acm_AdhocNetworkStateChange)
+                        // An ad hoc network may report no Msm_Connected, so its completion after a
+                        // start is the success.
+                        if (network.Network.IsAdHoc)
                         {
                             if (ConnectionState == WlanConnectionState.Started)
                             {
@@ -428,14 +430,14 @@ namespace Zalrevel.Startup
                         // before it.
                         if (ConnectionState == WlanConnectionState.Succeeded)
                         {
-                            this.elapsed.Stop();
+                            this.elapsed.Reset();
                             IsProgressVisible = false;
                             NetworkRunner.Launch(false);
                             Next();
                         }
                         else if (ConnectionState == WlanConnectionState.Failed)
                         {
-                            this.elapsed.Stop();
+                            this.elapsed.Reset();
                             IsProgressVisible = false;
                             string detail = string.Format(WifiNetworkSelector.Properties.Resources.Wlan_CouldNotConnectToFormat, network.Name);
                             if (network.Network.IsAdHoc)
@@ -470,7 +472,7 @@ namespace Zalrevel.Startup
                             // A completion that arrives with no start event recorded is treated as
                             // a failure.
                             Log.Info("Acm_ConnectionComplete but neither failed nor succeeded, assuming failed...");
-                            this.elapsed.Stop();
+                            this.elapsed.Reset();
                             ConnectionState = WlanConnectionState.Failed;
                             IsProgressVisible = false;
                             // ------- If no password is supplied go to password page ------- //  

@@ -14,10 +14,12 @@ namespace Zalrevel.Startup
         /// </summary>
         public static void BeginRestoreWirelessConnection()
         {
-            // A second call stops the previous scanner before replacing it; that scanner is not
-            // disposed here.
+            // A second call stops and disposes the previous scanner before replacing it.
             if (wlanReconnection != null)
+            {
                 wlanReconnection.StopScanning();
+                wlanReconnection.Dispose();
+            }
 
             // The scanner is created even when nothing is saved, so shutdown still stores whatever
             // list it reports.

@@ -87,7 +87,7 @@ namespace Zalrevel.Startup
                 CanConnect = !string.IsNullOrEmpty(value) && !(value.Length < 8);
                 // Typing a real password of valid length replaces the stored profile. The
                 // placeholder text does not.
-                if (this.isStoredPassword && CanConnect && this.password != "Stored password")
+                if (this.isStoredPassword && this.canConnect && this.password != "Stored password")
                 {
                     this.isStoredPassword = false;
                     NotifyPropertyChanged(() => IsStoredPassword);

@@ -185,10 +185,11 @@ namespace Zalrevel.Startup
 			get
 			{
 				// This getter also sets ShowNetworkStatusTextSpinner and HasWifi, so raising a
-				// change for it updates them too. The checks run in this order: waiting for data,
-				// service state, adapter, any network, then vendor networks.
+				// change for it updates them too. The checks run in this order: waiting for data
+				// while the service works and no network is in range, service state, adapter, any
+				// network, then vendor networks.
 				ShowNetworkStatusTextSpinner = false;
-				if (!IsFirstUpdateDone || this.networks.Count == 0)
+				if (this.networkList.Availability == WlanAvailability.Ok && (!IsFirstUpdateDone || !this.networkStatusFlags.HasFlag(WlanNetworkStatusFlags.HasAnyNetwork)))
 				{
 					ShowNetworkStatusTextSpinner = true;
 					// At 10 seconds after Start this shows the first-update text, and at 20
@@ -345,7 +346,7 @@ namespace Zalrevel.Startup
 			}
 			catch (Exception ex)
 			{
-				"Exception in WlanSelectViewModel start".Equals(ex);
+				Log.Error(ex, "Exception in WlanSelectViewModel start");
 			}
 
 
