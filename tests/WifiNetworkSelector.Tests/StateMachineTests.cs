@@ -65,19 +65,21 @@ namespace WifiNetworkSelector.Tests
 			Assert.Equal("Office", password.SelectedNetwork.Name);
 		}
 
+		private static WlanPasswordViewModel PasswordStepWith(string typed)
+		{
+			var step = new WlanPasswordViewModel(WlanSelectViewModel.FindWifiItem("Office"));
+			step.Start();
+			step.Password = typed;
+			return step;
+		}
+
 		[Fact]
 		public void ThePasswordStepConnectsWithTheTypedPasswordOrTheStoredProfile()
 		{
 			Wlan.InRange(Wlan.OfficeConnected);
-			var typed = new WlanPasswordViewModel(WlanSelectViewModel.FindWifiItem("Office"));
-			typed.Start();
-			typed.Password = "newsecret1";
-			var stored = new WlanPasswordViewModel(WlanSelectViewModel.FindWifiItem("Office"));
-			stored.Start();
-			stored.Password = "Stored password";
-			var tooShort = new WlanPasswordViewModel(WlanSelectViewModel.FindWifiItem("Office"));
-			tooShort.Start();
-			tooShort.Password = "abc";
+			var typed = PasswordStepWith("newsecret1");
+			var stored = PasswordStepWith("Stored password");
+			var tooShort = PasswordStepWith("abc");
 
 			Assert.Equal("newsecret1", PasswordGiven(Assert.IsType<WlanConnectViewModel>(Next(typed))));
 			Assert.Null(PasswordGiven(Assert.IsType<WlanConnectViewModel>(Next(stored))));
