@@ -117,22 +117,22 @@ namespace WifiNetworkSelector
 						{
 							try
 							{
-								var cur = WlanFactory.CreateWlanNetworkList();
+								var networkList = WlanFactory.CreateWlanNetworkList();
 								WlanNetworkStatusFlags s;
 								var found = false;
-								foreach (var result in cur.GetAvailableNetworks(out s))
+								foreach (var network in networkList.GetAvailableNetworks(out s))
 								{
 									try
 									{
-										if (result.IsConnected)
+										if (network.IsConnected)
 										{
 											found = true;
-											Console.WriteLine("Name\t" + result.Name);
-											Console.WriteLine("Type\t" + result.NetworkType);
-											Console.WriteLine("Freq[MHz]\t" + result.GetCurrentFrequencyMHz());
-											Console.WriteLine("Interface\t" + result.NetworkInterface.Name);
-											Console.WriteLine("Speed\t" + result.NetworkInterface.Speed);
-											Console.WriteLine("Multicast\t" + result.NetworkInterface.SupportsMulticast);
+											Console.WriteLine("Name\t" + network.Name);
+											Console.WriteLine("Type\t" + network.NetworkType);
+											Console.WriteLine("Freq[MHz]\t" + network.GetCurrentFrequencyMHz());
+											Console.WriteLine("Interface\t" + network.NetworkInterface.Name);
+											Console.WriteLine("Speed\t" + network.NetworkInterface.Speed);
+											Console.WriteLine("Multicast\t" + network.NetworkInterface.SupportsMulticast);
 										}
 									}
 									catch (Exception ex)
@@ -163,17 +163,17 @@ namespace WifiNetworkSelector
 			}
 
 			// Keeps the process alive until 5000 ms after the latest notification. Notify moves
-			// baloonStart forward, which extends the wait.
-			if (baloonStart != DateTime.MinValue && baloon != null)
+			// balloonStart forward, which extends the wait.
+			if (balloonStart != DateTime.MinValue && balloon != null)
             {
-				while ((DateTime.Now - baloonStart).TotalMilliseconds < baloonTimeout)
+				while ((DateTime.Now - balloonStart).TotalMilliseconds < balloonTimeout)
 				{
 					System.Windows.Forms.Application.DoEvents();
 					// 5000 / 10 gives 500 ms steps.
-					Thread.Sleep(Convert.ToInt32(baloonTimeout / 10));
+					Thread.Sleep(Convert.ToInt32(balloonTimeout / 10));
 				}
 
-				baloon.Dispose();
+				balloon.Dispose();
 			}
 
 
@@ -221,15 +221,15 @@ namespace WifiNetworkSelector
 					}
 
 					var chosen = setting.SelectedNetwork;
-					var cur = WlanFactory.CreateWlanNetworkList();
+					var networkList = WlanFactory.CreateWlanNetworkList();
 					WlanNetworkStatusFlags s;
-					foreach (var result in cur.GetAvailableNetworks(out s))
+					foreach (var network in networkList.GetAvailableNetworks(out s))
 					{
 						try
 						{
 							// The comparison is exact and case-sensitive, unlike ConnectNetwork.
 							// Clearing the selection ends the /startrunner loop.
-							if (result.IsConnected && !result.Name.Equals(chosen))
+							if (network.IsConnected && !network.Name.Equals(chosen))
 							{
 								setting.SelectedNetwork = null;
 								setting.Save();
@@ -247,9 +247,9 @@ namespace WifiNetworkSelector
 				}
 			}
 
-		private static string baloonMessage = "";
-        private static DateTime baloonStart = DateTime.MinValue;
-        private static int baloonTimeout = 5000;
+		private static string balloonMessage = "";
+        private static DateTime balloonStart = DateTime.MinValue;
+        private static int balloonTimeout = 5000;
 
 		/// <summary>
 		/// This method finds the selected wlan network and connects to it.
@@ -257,8 +257,8 @@ namespace WifiNetworkSelector
 		private static void ConnectNetwork(string networkSSID)
 		{
 			Log($"Looking for {networkSSID}");
-			IWlanNetworkList netWorkList = WlanFactory.CreateWlanNetworkList();
-			foreach (IWlanNetwork network in netWorkList.GetAvailableNetworks(out _))
+			IWlanNetworkList networkList = WlanFactory.CreateWlanNetworkList();
+			foreach (IWlanNetwork network in networkList.GetAvailableNetworks(out _))
 			{
 				// The name match ignores case, and only the first matching network is used.
 				if (network.Name.ToLower().Equals(networkSSID.ToLower()))
@@ -271,7 +271,7 @@ namespace WifiNetworkSelector
 
 					Log($"Connecting to {networkSSID}");
 
-					var item = new WlanSelectItem(netWorkList, network, null);
+					var item = new WlanSelectItem(networkList, network, null);
 					var connect = new WlanConnectViewModel(item, "", "", true);
 
 					AutoResetEvent doneEvent = new AutoResetEvent(false);
@@ -324,7 +324,7 @@ namespace WifiNetworkSelector
 			Log(@"");
 		}
 
-		private static NotifyIcon baloon;
+		private static NotifyIcon balloon;
 
 		/// <summary>
 		/// One tray icon is created per process. Each call appends to the tip text, adds a
@@ -333,63 +333,63 @@ namespace WifiNetworkSelector
 		/// </summary>
 		private static void Notify(string msg, bool error = false)
 		{
-			if (baloon == null)
+			if (balloon == null)
 			{
-				baloon = new NotifyIcon();
-				baloon.Visible = true;
-				baloon.BalloonTipTitle = WifiNetworkSelector.Properties.Resources.Notify_GenericTitle;
-				baloonMessage += Environment.NewLine + msg + Environment.NewLine;
-				baloon.BalloonTipText = baloonMessage + Environment.NewLine + WifiNetworkSelector.Properties.Resources.Notify_ClickToOpen;
-				baloon.Icon = System.Drawing.Icon.FromHandle(WifiNetworkSelector.Properties.Resources.Image_WifiSelect_OK.GetHicon());
-				baloon.BalloonTipClicked += baloon_Click;
-				baloon.ShowBalloonTip(baloonTimeout);
+				balloon = new NotifyIcon();
+				balloon.Visible = true;
+				balloon.BalloonTipTitle = WifiNetworkSelector.Properties.Resources.Notify_GenericTitle;
+				balloonMessage += Environment.NewLine + msg + Environment.NewLine;
+				balloon.BalloonTipText = balloonMessage + Environment.NewLine + WifiNetworkSelector.Properties.Resources.Notify_ClickToOpen;
+				balloon.Icon = System.Drawing.Icon.FromHandle(WifiNetworkSelector.Properties.Resources.Image_WifiSelect_OK.GetHicon());
+				balloon.BalloonTipClicked += balloon_Click;
+				balloon.ShowBalloonTip(balloonTimeout);
 
-				baloon.ContextMenu = new ContextMenu();
-				baloon.ContextMenu.MenuItems.Add("Network Runner");
-				baloon.ContextMenu.MenuItems.Add("-");
+				balloon.ContextMenu = new ContextMenu();
+				balloon.ContextMenu.MenuItems.Add("Network Runner");
+				balloon.ContextMenu.MenuItems.Add("-");
 				var openNetworkSelection = new MenuItem("Open Network Selector");
-				openNetworkSelection.Click += baloon_Click;
+				openNetworkSelection.Click += balloon_Click;
 				var exit = new MenuItem("Exit");
 				exit.Click += (object o, EventArgs e) =>
 				{
 					// Disposing first removes the icon from the tray before the process exits.
-					baloon.Dispose();
+					balloon.Dispose();
 					KillOthers();
 					Environment.Exit(0);
 				};
-				baloon.ContextMenu.MenuItems.Add(openNetworkSelection);
-				baloon.ContextMenu.MenuItems.Add(exit);
-				baloon.ContextMenu.MenuItems.Add("-");
+				balloon.ContextMenu.MenuItems.Add(openNetworkSelection);
+				balloon.ContextMenu.MenuItems.Add(exit);
+				balloon.ContextMenu.MenuItems.Add("-");
 
-				baloon.DoubleClick += (object o, EventArgs e) =>
+				balloon.DoubleClick += (object o, EventArgs e) =>
 				{
-					baloon.ShowBalloonTip(5000);
+					balloon.ShowBalloonTip(5000);
 				};
 			}
 			else
 			{
-				baloonMessage += Environment.NewLine + msg + Environment.NewLine;
-				baloon.BalloonTipText = baloonMessage + Environment.NewLine + WifiNetworkSelector.Properties.Resources.Notify_ClickToOpen;
-				baloon.ShowBalloonTip(baloonTimeout);
+				balloonMessage += Environment.NewLine + msg + Environment.NewLine;
+				balloon.BalloonTipText = balloonMessage + Environment.NewLine + WifiNetworkSelector.Properties.Resources.Notify_ClickToOpen;
+				balloon.ShowBalloonTip(balloonTimeout);
 
 			}
-			baloon.ContextMenu.MenuItems.Add(DateTime.Now.ToString() + " : " + msg);
+			balloon.ContextMenu.MenuItems.Add(DateTime.Now.ToString() + " : " + msg);
 			// Restart timer
-			baloonStart = DateTime.Now;
+			balloonStart = DateTime.Now;
 			if (error)
 			{
-				baloon.Icon = System.Drawing.Icon.FromHandle(WifiNetworkSelector.Properties.Resources.Image_WifiSelect_Error.GetHicon());
+				balloon.Icon = System.Drawing.Icon.FromHandle(WifiNetworkSelector.Properties.Resources.Image_WifiSelect_Error.GetHicon());
 			}
 		}
 
-        private static void baloon_Click(object sender, EventArgs e)
+        private static void balloon_Click(object sender, EventArgs e)
         {
 			// The selector opens only when the installation is present and the exe exists;
 			// otherwise the click does nothing.
-			var mgr = UnifiedTools.InstallationManager.Instance.GetInstallation(UnifiedTools.InstallationManager.InstallationEnum.PrivateNetwork);
-			if (mgr.Installed)
+			var installation = UnifiedTools.InstallationManager.Instance.GetInstallation(UnifiedTools.InstallationManager.InstallationEnum.PrivateNetwork);
+			if (installation.Installed)
             {
-				var selector = Path.Combine(mgr.InstallPath, "WifiNetworkSelector", "WifiNetworkSelector.exe");
+				var selector = Path.Combine(installation.InstallPath, "WifiNetworkSelector", "WifiNetworkSelector.exe");
 				if (File.Exists(selector))
                 {
 					System.Diagnostics.Process.Start(selector);

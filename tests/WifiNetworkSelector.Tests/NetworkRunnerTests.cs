@@ -108,7 +108,7 @@ namespace WifiNetworkSelector.Tests
 			var output = Run("/setnetwork=Nowhere", "/connectnetwork");
 
 			Assert.Contains("Network not found", output);
-			var balloon = (string)typeof(NetworkRunner).GetField("baloonMessage", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			var balloon = (string)typeof(NetworkRunner).GetField("balloonMessage", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 			Assert.Contains("The wireless network Nowhere was not found.", balloon);
 		}
 	}
