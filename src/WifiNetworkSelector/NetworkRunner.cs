@@ -118,9 +118,8 @@ namespace WifiNetworkSelector
 							try
 							{
 								var networkList = WlanFactory.CreateWlanNetworkList();
-								WlanNetworkStatusFlags s;
 								var found = false;
-								foreach (var network in networkList.GetAvailableNetworks(out s))
+								foreach (var network in networkList.GetAvailableNetworks(out _))
 								{
 									try
 									{
@@ -170,7 +169,7 @@ namespace WifiNetworkSelector
 				{
 					System.Windows.Forms.Application.DoEvents();
 					// 5000 / 10 gives 500 ms steps.
-					Thread.Sleep(Convert.ToInt32(balloonTimeout / 10));
+					Thread.Sleep(balloonTimeout / 10);
 				}
 
 				balloon.Dispose();
@@ -214,16 +213,14 @@ namespace WifiNetworkSelector
 					}
 
 					// While any WifiNetworkSelector process runs, the selection is left untouched.
-					int numOfProcessName = Process.GetProcessesByName("WifiNetworkSelector").Length;
-					if (numOfProcessName > 0)
+					if (Process.GetProcessesByName("WifiNetworkSelector").Length > 0)
 					{
 						return;
 					}
 
 					var chosen = setting.SelectedNetwork;
 					var networkList = WlanFactory.CreateWlanNetworkList();
-					WlanNetworkStatusFlags s;
-					foreach (var network in networkList.GetAvailableNetworks(out s))
+					foreach (var network in networkList.GetAvailableNetworks(out _))
 					{
 						try
 						{
@@ -363,7 +360,7 @@ namespace WifiNetworkSelector
 
 				balloon.DoubleClick += (object o, EventArgs e) =>
 				{
-					balloon.ShowBalloonTip(5000);
+					balloon.ShowBalloonTip(balloonTimeout);
 				};
 			}
 			else
@@ -419,11 +416,9 @@ namespace WifiNetworkSelector
 		/// </summary>
 		public static void Launch(bool forceNewProcess = false)
 		{
-			int numOfProcessName = Process.GetProcessesByName("ZalrevelNetworkRunner").Length;
-
 			// Without forceNewProcess, any running ZalrevelNetworkRunner prevents a second one
 			// from starting.
-			if (!forceNewProcess && numOfProcessName > 0)
+			if (!forceNewProcess && Process.GetProcessesByName("ZalrevelNetworkRunner").Length > 0)
 			{
 				return;
 			}
