@@ -82,7 +82,7 @@ namespace Zalrevel.Startup
             {
                 return (T)Convert.ChangeType(val, typeof(T));
             }
-            return (T)defaultValue;
+            return defaultValue;
         }
 
         public static T GetAppSetting<T>(string settingName)
@@ -98,12 +98,12 @@ namespace Zalrevel.Startup
 
         public static string GetRegex(string page, string pattern)
         {
-            var pcs = Regex.Match(page, pattern);
+            var match = Regex.Match(page, pattern);
             // Returns the first capture group only when the pattern defines exactly one group.
             // Patterns with no groups or with several groups always give null.
-            if (pcs.Groups.Count == 2)
+            if (match.Groups.Count == 2)
             {
-                return pcs.Groups[1].Value;
+                return match.Groups[1].Value;
             }
 
             return null;
@@ -188,7 +188,7 @@ namespace Zalrevel.Startup
         /// </summary>
         public static bool KillProcesses(List<int> pids)
         {
-            var result = false;
+            var failed = false;
             foreach (int pid in pids)
             {
                 Log.Info("KillProcesses: {0}", pid);
@@ -204,21 +204,21 @@ namespace Zalrevel.Startup
                 if (!process.WaitForExit(10000))
                 {
                     Log.Info("Failed to kill process {0}", process.Id);
-                    result = true;
+                    failed = true;
                 }
                 else
                 {
                     Log.Info("Killed process: {0}", process.Id);
                 }
             }
-            return !result;
+            return !failed;
         }
 
-        public static string ReplaceNewLines(string result)
+        public static string ReplaceNewLines(string text)
         {
             // "\r\n" is replaced first so a Windows line break becomes one marker, not two. Null
             // gives an empty string.
-            return result == null ? "" : result.Replace("\r\n", NewLine).Replace(char.ConvertFromUtf32(10), NewLine).Replace(char.ConvertFromUtf32(13), NewLine);
+            return text == null ? "" : text.Replace("\r\n", NewLine).Replace("\n", NewLine).Replace("\r", NewLine);
         }
 
         /// <summary>
@@ -237,12 +237,7 @@ namespace Zalrevel.Startup
             // declarations on the root.
             namespaces.Add("", "");
 
-            XmlAttributeOverrides overrides = new XmlAttributeOverrides();
-            XmlAttributes ignore = new XmlAttributes();
-            ignore.XmlIgnore = true;
-
-            // Built without the overrides: only this constructor's serializer is cached, so
-            // repeated calls build no new assembly.
+            // This constructor's serializer is cached, so repeated calls build no new assembly.
             XmlSerializer serializer = new XmlSerializer(typeof(T));
             StringWriter stringWriter = new StringWriter();
 
