@@ -294,7 +294,7 @@ namespace ElteNo
 				DisableableMessage.SaveChoice(uniqueId, result);
 			}
 			if (RequestClose != null)
-				RequestClose((bool)result);
+				RequestClose(result);
 		}
 
 		private void Ok()

@@ -166,8 +166,7 @@ namespace WifiNetworkSelector
 		{
 			// Retry starts the step again through the background queue, as any other start, so a
 			// failure shows the error step. The subscriptions stay as they are.
-			var step = CurrentStep;
-			step.Stop(StopMethod.Back);
+			CurrentStep.Stop(StopMethod.Back);
 			StartCurrentStep(false);
 		}
 

@@ -32,11 +32,9 @@ namespace Zalrevel.Startup
 
         public static string GetPropertyName<T>(Expression<Func<T>> property)
         {
-            var lambda = (LambdaExpression)property;
-
             // Only a member-access body is accepted. Any other lambda body throws
             // InvalidCastException here, and a field access throws the ArgumentException below.
-            MemberExpression memberExpression = (MemberExpression)lambda.Body;
+            MemberExpression memberExpression = (MemberExpression)property.Body;
 
             var propertyInfo = memberExpression.Member as PropertyInfo;
 
