@@ -89,14 +89,14 @@ namespace Zalrevel.Startup
 			}
 		}
 
-		bool _startServiceButtonVisisble = false;
+		bool _startServiceButtonVisible = false;
 		public bool StartServiceButtonVisible
 		{
 			// The button shows only while legacy items are shown too, so ShowLegacyItems also
 			// raises this property.
-			get { return this._startServiceButtonVisisble && this._showLegacyItems; }
+			get { return this._startServiceButtonVisible && this._showLegacyItems; }
 			set {
-				_startServiceButtonVisisble = value;
+				_startServiceButtonVisible = value;
 				this.NotifyPropertyChanged(() => this.StartServiceButtonVisible);
 			}
 		}
@@ -394,8 +394,7 @@ namespace Zalrevel.Startup
 				
 				// A new collection is built and swapped in, so the view sees one replacement
 				// instead of many item changes.
-				var tempList = networkList.GetAvailableNetworks(out this.networkStatusFlags);
-				foreach (var wirelessNetwork in tempList)
+				foreach (var wirelessNetwork in networkList.GetAvailableNetworks(out this.networkStatusFlags))
 				{
 					// In vendor-only mode the connected network stays listed even when its type is
 					// Other.
