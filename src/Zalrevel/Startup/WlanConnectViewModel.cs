@@ -238,8 +238,7 @@ namespace Zalrevel.Startup
                     Log.Error(ex.ToString());
                 }
 
-                string detail = WifiNetworkSelector.Properties.Resources.Wlan_ConnectingToFormat;
-                AddDetail(string.Format(detail, network.Name));
+                AddDetail(string.Format(WifiNetworkSelector.Properties.Resources.Wlan_ConnectingToFormat, network.Name));
 
                 // ------- Save the current selection as default ------- //  
                 Settings settings = Settings.Load();
@@ -279,8 +278,7 @@ namespace Zalrevel.Startup
             Log.Info(ex, "Failed to connect to wireless network probably due to short or wrong password");
 
             IsProgressVisible = false;
-            string detail = WifiNetworkSelector.Properties.Resources.Wlan_ConnectingToFailedFormat;
-            AddDetail(string.Format(detail, network.Name));
+            AddDetail(string.Format(WifiNetworkSelector.Properties.Resources.Wlan_ConnectingToFailedFormat, network.Name));
             this.IsFailed = true;
             this.IsRetryVisible = true;
             // ------- Delete profile in case password has changed ------- //  
@@ -326,8 +324,7 @@ namespace Zalrevel.Startup
                         {
                             ConnectionState = WlanConnectionState.Succeeded;
                             IsProgressVisible = false;
-                            string detail = WifiNetworkSelector.Properties.Resources.Wlan_ConnectedToFormat;
-                            AddDetail(string.Format(detail, network.Name));
+                            AddDetail(string.Format(WifiNetworkSelector.Properties.Resources.Wlan_ConnectedToFormat, network.Name));
                             this.elapsed.Reset();
                             NetworkRunner.Launch(false);
                             Next();
@@ -412,8 +409,7 @@ namespace Zalrevel.Startup
                         {
                             ConnectionState = WlanConnectionState.Succeeded;
                             IsProgressVisible = false;
-                            string detail = WifiNetworkSelector.Properties.Resources.Wlan_ConnectedToFormat;
-                            AddDetail(string.Format(detail, network.Name));
+                            AddDetail(string.Format(WifiNetworkSelector.Properties.Resources.Wlan_ConnectedToFormat, network.Name));
                         }
                         break;
                     case WlanNotificationEnum.Acm_ConnectionComplete:
